@@ -1,0 +1,98 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+namespace RSO_GIS
+{
+    static class Program
+    {
+        public static int limit = 0;
+        public static bool logging = false;
+        public static bool debug = false;
+        public static int thread = 0;
+        public static bool auto = false;
+        public static bool nocheck = false;
+        public static string ecp = "";
+        public static string settFile = null;
+        public static string XLSFileName = null;
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Environment.SetEnvironmentVariable("EPPlusLicenseContext", "NonCommercial");
+            if (Settings.IsoDateTimeConvert.DateTimeStyles != System.Globalization.DateTimeStyles.AdjustToUniversal)
+
+                Settings.IsoDateTimeConvert.DateTimeStyles = System.Globalization.DateTimeStyles.AdjustToUniversal;
+            try
+            {
+                foreach (string a in Environment.GetCommandLineArgs())
+                {
+                    if (a.StartsWith("-XlsFile=", StringComparison.OrdinalIgnoreCase))
+                    {
+                        var val = a.Replace("-XlsFile=", "");
+                        if (File.Exists(val))
+                        {
+                            XLSFileName = val;
+                        }
+                        else
+                        {
+                            MessageBox.Show("Файл не найден:" + val, "Ошибка файла", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                            Application.Exit();
+                            return;
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            { }
+            try
+            {
+                foreach (string a in Environment.GetCommandLineArgs())
+                {
+                    if (a.StartsWith("-Thread=", StringComparison.OrdinalIgnoreCase))
+                        thread = int.Parse(a.Replace("-Thread=", ""));
+                    if (a.StartsWith("-Limit=", StringComparison.OrdinalIgnoreCase))
+                        limit = int.Parse(a.Replace("-Limit=", ""));
+                    if (a.StartsWith("-Log", StringComparison.OrdinalIgnoreCase))
+                        logging = true;
+                    if (a.StartsWith("-Debug", StringComparison.OrdinalIgnoreCase))
+                        debug = true;
+                    if (a.StartsWith("-NoCheck", StringComparison.OrdinalIgnoreCase))
+                        nocheck = true;
+                    if (a.StartsWith("-Auto", StringComparison.OrdinalIgnoreCase))
+                    {
+                        auto = true;
+                        logging = true;
+                        debug = true;
+                    }
+                    if (a.StartsWith("-Sett=", StringComparison.OrdinalIgnoreCase))
+                        settFile = a.Replace("-Sett=", "");
+                    if (a.StartsWith("-NoWorkFile", StringComparison.OrdinalIgnoreCase))
+                        enableWriteOrigFiles = false;
+                }
+                if (auto)
+                {
+                    Application.EnableVisualStyles();
+                    Application.SetCompatibleTextRenderingDefault(false);
+                    Application.Run(new RSOBusinessForm());
+                    return;
+                }
+                if (!File.Exists("OIV_GIS.exe") && !File.Exists("OIVSR_GIS.exe"))
+                {
+                    Application.EnableVisualStyles();
+                    Application.SetCompatibleTextRenderingDefault(false);
+                    Application.Run(new RSOBusinessForm());
+                }
+            }
+            catch (Exception ex)
+            {
+                IUseLogging logger = new LogCs();
+                logger.AppendToCSLog("Ошибка при инициализации: " + ex.Message, "error.txt");
+            }
+        }
+        public static bool enableWriteOrigFiles = true; // будем writeall попадающих в обработку файлов)
+    }
+}
