@@ -2,6 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using System.Globalization;
+using System.Threading;
+using System.Net.Http;
 
 namespace RSO_GIS
 {
@@ -16,12 +19,19 @@ namespace RSO_GIS
         public static string ecp = "";
         public static string settFile = null;
         public static string XLSFileName = null;
+
+        public static readonly HttpClient client = new HttpClient();
         /// <summary>
         /// The main entry point for the application.
         /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
+            CultureInfo ci = new CultureInfo("ru-RU", false);
+            ci.NumberFormat.CurrencySymbol = " руб.";
+            Thread.CurrentThread.CurrentCulture = ci;
+            Thread.CurrentThread.CurrentCulture = ci;
+
             Environment.SetEnvironmentVariable("EPPlusLicenseContext", "NonCommercial");
             if (Settings.IsoDateTimeConvert.DateTimeStyles != System.Globalization.DateTimeStyles.AdjustToUniversal)
 
@@ -72,6 +82,32 @@ namespace RSO_GIS
                         settFile = a.Replace("-Sett=", "");
                     if (a.StartsWith("-NoWorkFile", StringComparison.OrdinalIgnoreCase))
                         enableWriteOrigFiles = false;
+                }
+                if (args.Length != 0)
+                {
+                    foreach (var cmd in args)
+                    {
+                        if (cmd.StartsWith("th="))
+                        {
+                            thread = Int32.Parse(cmd.Substring(3));
+                        }
+                        if (cmd.StartsWith("limit="))
+                        {
+                            limit = Int32.Parse(cmd.Substring(6));
+                        }
+                        if (cmd.StartsWith("debug"))
+                        {
+                            debug = true;
+                        }
+                        if (cmd.StartsWith("auto"))
+                        {
+                            auto = true;
+                        }
+                        if (cmd.StartsWith("sett="))
+                        {
+                            settFile = cmd.Substring(5);
+                        }
+                    }
                 }
                 if (auto)
                 {

@@ -70,6 +70,10 @@ namespace RSO_GIS
             }
 
             sett = Settings.Load();
+            if (!string.IsNullOrEmpty(sett.server))
+                serverName = serverName2 = serverName3 = sett.server;
+            if (Program.XLSFileName != null)
+                sett.XLSFileName = Program.XLSFileName;
             tbOGRN.Text = sett.OGRN;
             tbTunnel.Text = sett.stunnel;
             chbPositiveOnly.Checked = sett.OnlyPositive;
@@ -319,6 +323,15 @@ namespace RSO_GIS
 
         private void SendStat()
         {
+            StatItem si = new StatItem();
+            si.OGRN = sett.OGRN;
+            si.XLSRec = totalXLSRec;
+            si.GISRecTotal = op.dict_req.Count.ToString();
+            si.RecFind = LogClass.FindLstStr.Count.ToString();
+            si.RecNotFound = LogClass.NotFoundLstStr.Count.ToString();
+            si.RecPartial = LogClass.ManualLstStr.Count.ToString();
+            string url = serverName + "/handler.ashx?act=setStat&" + FastJSON.ToJSON(si);
+            logs.AppendToWorkLog("Отправка статистики: " + makeWebRequest(url));
         }
 
         /// <summary>

@@ -19,6 +19,9 @@ namespace RSO_GIS
         public string GUID;
         public string userGUID;
         public string PIN;
+        public string server;
+
+        public static Newtonsoft.Json.Converters.IsoDateTimeConverter IsoDateTimeConvert = new Newtonsoft.Json.Converters.IsoDateTimeConverter();
 
         public string addr
         {
@@ -103,6 +106,10 @@ namespace RSO_GIS
                                     r1.PIN = v1;
                                     break;
 
+                                case "server":
+                                    r1.server = v1;
+                                    break;
+
                                 case "OnlyPositive":
                                     r1.OnlyPositive = bool.Parse(v1);
                                     break;
@@ -139,6 +146,8 @@ namespace RSO_GIS
                 str += "PIN=SHA:" + kkz + "\r\n";
             }
             str += "OnlyPositive=" + OnlyPositive.ToString() + "\r\n";
+            if (!string.IsNullOrEmpty(server))
+                str += "server=" + server + "\r\n";
 
             string locFName = Path.Combine(Application.StartupPath, "settRSO.dat");
 
