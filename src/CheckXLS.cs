@@ -190,7 +190,7 @@ namespace RSO_GIS
             else
             {
                 retVal.HasError = true;
-                retVal.Message = "Записей в файле: " + rows.ToString() + "\r\n" + T1;
+                retVal.Message = "Записей в файле: " + dataRows.ToString() + "\r\n" + T1;
             }
             return retVal;
         }

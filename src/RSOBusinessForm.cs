@@ -397,6 +397,7 @@ namespace RSO_GIS
                     string FileName = openFileDialog1.FileName;
                     sett.XLSFileName = FileName;
                     sett.Save();
+                    _lst = null;
                     SetXLS();
                 }
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -136,6 +137,20 @@ namespace RSO_GIS.Tests
             Assert.False(File.Exists(Path.Combine(dir, "state.json")));
             Assert.Contains(Partial, LogClass.ManualLstStr.Single());
             Assert.Empty(LogClass.NotFoundLstStr);
+        }
+
+        [Fact]
+        public void AnswersRefusedByGis_GoToWorkLogAndPartialList()
+        {
+            StartGis();
+            // два обмена сразу: ответы второго ГИС ЖКХ отвергает как уже отправленные
+            var forms = new[] { "1", "2" }.Select(i => new RSOBusinessForm() { logs = new LogClass() { strStart = Path.GetFileName(dir) + i } }).ToArray();
+            var runs = forms.Select(f => Task.Run(() => new GISOpertionClass(sett, f).DownLoadList())).ToArray();
+            Task.WaitAll(runs);
+            Assert.All(runs, r => Assert.False(r.Result.HasError, r.Result.Message));
+            Assert.Equal(2, Answers.Count());
+            Assert.Equal(2, LogClass.ManualLstStr.Count(m => m.StartsWith("Ошибка отправки ответа: ") && m.EndsWith("ответ на него уже отправлен")));
+            Assert.Single(forms, f => File.ReadAllText(f.logs.fName_work).Contains("SRV006000"));
         }
 
         [Fact]

@@ -54,6 +54,7 @@ namespace RSO_GIS.Tests
 
             RetVal ret = CheckXLS.CheckXLSFile(xls);
             Assert.True(ret.HasError);
+            Assert.StartsWith("Записей в файле: 5\r\n", ret.Message);
             Assert.Contains("строке №2:\r\n Не заполнена дата в колонке 'Дата начала периода задолженности'", ret.Message);
             Assert.Contains("строке №3:\r\n Не заполнена колонка 'Фамилия'\r\nНе заполнена колонка 'Имя'", ret.Message);
             Assert.Contains("строке №5:\r\n Найден дубль (одинаковый адрес и даты) со строкой №4", ret.Message);
