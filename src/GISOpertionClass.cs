@@ -90,7 +90,7 @@ namespace RSO_GIS
                 form.logs.AppendToWorkLog("Загрузка подзапросов из ГИС ЖКХ");
                 Export();
 
-                IEnumerable<XmlElement> lst = dict_req.Values.ToList();
+                IEnumerable<XmlElement> lst = dict_req.Values;
                 if (!string.IsNullOrEmpty(sett.RequestFilterFileName))
                 {
                     var filter = CheckXLS.GetRequestFilter(sett.RequestFilterFileName);
@@ -101,10 +101,10 @@ namespace RSO_GIS
                 }
                 if (Program.limit > 0)
                     lst = lst.Take(Program.limit);
-                lst = lst.ToList();
+                List<XmlElement> work = lst.ToList();
 
-                Parallel.ForEach(lst, new ParallelOptions() { MaxDegreeOfParallelism = Math.Max(Program.thread, 1) }, Match);
-                Progress(lst.Count());
+                Parallel.ForEach(work, new ParallelOptions() { MaxDegreeOfParallelism = Math.Max(Program.thread, 1) }, Match);
+                Progress(work.Count);
 
                 for (int i = 0; i < answers.Count; i += 100)
                 {
@@ -128,7 +128,7 @@ namespace RSO_GIS
                             form.logs.AppendToManual(msg);
                         }
                     }
-                    Progress(lst.Count());
+                    Progress(work.Count);
                 }
                 form.logs.AppendToWorkLog(downloadProgress.Replace("\r\n", "; "));
             }
@@ -181,12 +181,13 @@ namespace RSO_GIS
                 string num = Val(sd, "requestNumber");
                 string address = Val(sd, "address");
                 string kv = Val(sd, "addressDetails");
+                string kvTr = DolgInfoClass.TransformKV(kv);
                 DateTime sentDate = DateTime.Parse(Val(sd, "sentDate"), CultureInfo.InvariantCulture, Settings.IsoDateTimeConvert.DateTimeStyles);
                 string fias = DolgInfoClass.TransformGUID(Val(sd, "fiasHouseGUID"));
                 line = "Запрос №" + num + " " + guid + " " + address + " " + kv;
                 processed++;
 
-                di = form.FindRow(sett.XLSFileName, sentDate, sentDate, fias, DolgInfoClass.TransformKV(kv));
+                di = form.FindRow(sett.XLSFileName, sentDate, sentDate, fias, kvTr);
                 if (di != null)
                 {
                     di.isFound = true;
@@ -198,7 +199,7 @@ namespace RSO_GIS
                 }
                 else
                 {
-                    DolgInfoClass part = form.FindNonClearRow(sett.XLSFileName, sentDate, sentDate, fias, address, DolgInfoClass.TransformKV(kv));
+                    DolgInfoClass part = form.FindNonClearRow(sett.XLSFileName, sentDate, sentDate, fias, address, kvTr);
                     if (part != null)
                     {
                         Outcome(form.logs.AppendToManual, line + " => " + part.GetOpis() + " " + part.search_msg);

@@ -62,10 +62,10 @@ def export(req):
     rows = [s for s in data['subrequests'] if start <= sent_date(s['sentDate']) <= end and (not want or status(s) == want)]
     first = text(req, 'drs:exportSubrequestGUID')
     if first:
-        idx = [s['subrequestGUID'] for s in rows].index(first) if first in [s['subrequestGUID'] for s in rows] else -1
-        if idx < 0:
+        guids = [s['subrequestGUID'] for s in rows]
+        if first not in guids:
             return '<base:ErrorMessage><base:ErrorCode>INT002012</base:ErrorCode><base:Description>Подзапрос %s не найден</base:Description></base:ErrorMessage>' % escape(first)
-        rows = rows[idx:]
+        rows = rows[guids.index(first):]
     out = ''
     for s in rows[:PAGE]:
         e = {k: escape(str(s.get(k, ''))) for k in s}
