@@ -659,34 +659,39 @@ namespace RSO_GIS
             }
         }
 
+        /// <summary>
+        /// Открыть файл связанной с ним программой; Mono в Unix так не умеет - файл передаётся xdg-open
+        /// </summary>
+        private static void OpenFile(string fil)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + fil + "\"") { UseShellExecute = false });
+            else
+                Process.Start(new ProcessStartInfo() { FileName = fil });
+        }
+
         private void btnTotalOpen_Click(object sender, EventArgs e)
         {
             btnTotalOpen.Enabled = false;
             if (LogClass.sb_log == null || LogClass.sb_log.Length == 0)
                 return;
-            Process.Start(new ProcessStartInfo() { FileName = logs.WriteTotalWorkLog() });
+            OpenFile(logs.WriteTotalWorkLog());
             btnTotalOpen.Enabled = true;
         }
 
         private void btnFindOpen_Click(object sender, EventArgs e)
         {
-            Process.Start(
-                new ProcessStartInfo() { FileName = logs.WriteTotalFound() }
-            );
+            OpenFile(logs.WriteTotalFound());
         }
 
         private void btnNotFoundOpen_Click(object sender, EventArgs e)
         {
-            Process.Start(
-                new ProcessStartInfo() { FileName = logs.WriteTotalNotFound() }
-            );
+            OpenFile(logs.WriteTotalNotFound());
         }
 
         private void btnPartialOpen_Click(object sender, EventArgs e)
         {
-            Process.Start(
-                new ProcessStartInfo() { FileName = logs.WriteTotalManual() }
-            );
+            OpenFile(logs.WriteTotalManual());
         }
 
         private void btnError_Click(object sender, EventArgs e)
@@ -698,7 +703,7 @@ namespace RSO_GIS
                     Path.GetDirectoryName(Application.ExecutablePath), "logs", "res_error.txt");
             File.WriteAllText(fil, "Ошибки в исходном файле" + "\r\n");
             File.AppendAllText(fil, checkError.Message);
-            Process.Start(new ProcessStartInfo() { FileName = fil });
+            OpenFile(fil);
         }
 
         private void btnLog_Click(object sender, EventArgs e)
@@ -711,7 +716,7 @@ namespace RSO_GIS
                      "log_work.txt");
             File.WriteAllText(fil, "Лог проведенной работы" + "\r\n");
             File.AppendAllText(fil, LogClass.sb_log.ToString());
-            Process.Start(new ProcessStartInfo() { FileName = fil });
+            OpenFile(fil);
             btnLog.Enabled = true;
         }
 

@@ -99,6 +99,24 @@ namespace RSO_GIS.Tests
         }
 
         [Fact]
+        public void FoundListButton_HandsFileToXdgOpen()
+        {
+            string record = Path.Combine(dir, "xdg-open.txt");
+            Environment.SetEnvironmentVariable("PATH", TestUtil.Data + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("XDG_OPEN_RECORD", record);
+            LogClass.FindLstStr.Clear();
+            var form = new RSOBusinessForm() { logs = new LogClass() { strStart = Path.GetFileName(dir) } };
+            form.logs.AppendToFound("найден 1");
+
+            TestUtil.Call(form, "btnFindOpen_Click", null, EventArgs.Empty);
+            for (int i = 0; i < 50 && !File.Exists(record); i++)
+                System.Threading.Thread.Sleep(100);
+            string fil = File.ReadAllText(record).Trim();
+            Assert.Equal("res_found_full.txt", Path.GetFileName(fil));
+            Assert.Contains("найден 1", File.ReadAllLines(fil));
+        }
+
+        [Fact]
         public void FindRow_And_FindNonClearRow_Rules()
         {
             TestUtil.UseSettings(dir, "");
