@@ -236,7 +236,7 @@ namespace RSO_GIS
         }
 
 
-        private void CheckLicense()
+        private bool CheckLicense()
         {
             try
             {
@@ -262,7 +262,7 @@ namespace RSO_GIS
                                 logs.AppendToWorkLog("Ошибка связи с серверами лицензий ");
                                 MessageBox.Show("Ошибка связи с серверами лицензий ");
                                 Application.Exit();
-                                return;
+                                return false;
                             }
                             serverName = serverName3;
                         }
@@ -279,7 +279,7 @@ namespace RSO_GIS
                 logs.AppendToWorkLog("Ошибка связи с сервером лицензий " + ex.ToString());
                 MessageBox.Show("Ошибка связи с сервером лицензий " + ex.Message);
                 Application.Exit();
-                return;
+                return false;
             }
 
             try
@@ -298,7 +298,7 @@ namespace RSO_GIS
                         logs.AppendToWorkLog("Ограничения лицензии: " + message);
                         MessageBox.Show("Ограничения лицензии: " + message);
                         Application.Exit();
-                        return;
+                        return false;
                     }
                     else
                     {
@@ -309,6 +309,7 @@ namespace RSO_GIS
                             logs.AppendToWorkLog("Ограничения лицензии, это версия доступна только для РСО");
                             MessageBox.Show("Ограничения лицензии, это версия доступна только для РСО");
                             Application.Exit();
+                            return false;
                         }
                     }
                 }
@@ -318,7 +319,9 @@ namespace RSO_GIS
                 logs.AppendToWorkLog("Ошибка связи с сервером лицензий " + ex.ToString());
                 MessageBox.Show("Ошибка связи с сервером лицензий " + ex.Message);
                 Application.Exit();
+                return false;
             }
+            return true;
         }
 
         private void SendStat()
@@ -433,7 +436,8 @@ namespace RSO_GIS
             btnStartGIS.Enabled = false;
             lbGISProgress.Visible = true;
             SaveSett();
-            CheckLicense();
+            if (!CheckLicense())
+                return;
             lbGISProgress.Text = "Начинаем проверку, устанавливаем соединение\r\n";
             System.ComponentModel.BackgroundWorker bw = new System.ComponentModel.BackgroundWorker();
             bw.DoWork += new System.ComponentModel.DoWorkEventHandler(Bw_StartWork);
