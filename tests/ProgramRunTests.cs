@@ -43,8 +43,7 @@ namespace RSO_GIS.Tests
         {
             int port;
             handler = TestUtil.StartStub("handler_server.py", out port, version + " \"" + Path.Combine(dir, "stat.txt") + "\"" + (update == null ? "" : " \"" + update + "\""));
-            Program.settFile = Path.Combine(dir, "settRSO.dat");
-            new Settings() { OGRN = OGRN, server = "http://127.0.0.1:" + port }.Save();
+            TestUtil.UseSettings(dir, OGRN, "http://127.0.0.1:" + port);
             prog = Process.Start(new ProcessStartInfo("mono", "RSO_GIS.exe -Sett=\"" + Program.settFile + "\" " + args) { WorkingDirectory = app, UseShellExecute = false });
             for (int i = 0; i < 300 && !until(WorkLog()); i++)
                 Thread.Sleep(200);

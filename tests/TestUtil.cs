@@ -39,10 +39,10 @@ namespace RSO_GIS.Tests
             return fName;
         }
 
-        public static void UseSettings(string dir, string OGRN)
+        public static void UseSettings(string dir, string OGRN, string server = null)
         {
             Program.settFile = Path.Combine(dir, "settRSO.dat");
-            new Settings() { OGRN = OGRN }.Save();
+            new Settings() { OGRN = OGRN, server = server }.Save();
         }
 
         /// <summary>Стенд из stubs/ на свободном порту 127.0.0.1</summary>
