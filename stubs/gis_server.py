@@ -117,6 +117,7 @@ class Handler(BaseHTTPRequestHandler):
         self.send_response(code)
         self.send_header('Content-Type', ctype)
         self.send_header('Content-Length', str(len(body)))
+        self.send_header('Connection', 'close')
         for h in headers:
             self.send_header(*h)
         self.end_headers()
