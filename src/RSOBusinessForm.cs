@@ -98,7 +98,8 @@ namespace RSO_GIS
 
            
 
-            _lst = DolgInfoClass.ReadFromXLS(sett.XLSFileName);
+            if (checkError == null)
+                _lst = DolgInfoClass.ReadFromXLS(sett.XLSFileName);
 
             if (Program.limit != 0)
                 this.Text += ", limit=" + Program.limit.ToString();

@@ -39,11 +39,11 @@ namespace RSO_GIS.Tests
         }
 
         /// <summary>Запуск программы; ждёт, пока until не выполнится по журналу работы, и завершает её</summary>
-        string Run(string version, string update, Func<string, bool> until, string args)
+        string Run(string version, string update, Func<string, bool> until, string args, string ogrn = OGRN)
         {
             int port;
             handler = TestUtil.StartStub("handler_server.py", out port, version + " \"" + Path.Combine(dir, "stat.txt") + "\"" + (update == null ? "" : " \"" + update + "\""));
-            TestUtil.UseSettings(dir, OGRN, "http://127.0.0.1:" + port);
+            TestUtil.UseSettings(dir, ogrn, "http://127.0.0.1:" + port);
             prog = Process.Start(new ProcessStartInfo("mono", "RSO_GIS.exe -Sett=\"" + Program.settFile + "\" " + args) { WorkingDirectory = app, UseShellExecute = false });
             for (int i = 0; i < 300 && !until(WorkLog()); i++)
                 Thread.Sleep(200);
@@ -78,6 +78,16 @@ namespace RSO_GIS.Tests
             Assert.Contains("ОГРН:" + OGRN, log);
             Assert.Contains("Ограничения лицензии: Лицензия для организации не найдена", log);
             Assert.DoesNotContain("Запуск работы", log);
+        }
+
+        [Fact]
+        public void Start_XlsWithWrongDate_LoadCompletes()
+        {
+            string xls = TestUtil.Excel(dir, "dolgi.xlsx", new[] { "32.13.2024", "", "a1", "ул. Ленина", "кв. 5", "Иванов", "Иван" },
+                new[] { "2024-01-01", "", "a2", "ул. Ленина", "кв. 6", "Петров", "Пётр" });
+
+            string log = Run(Version, null, l => l.Contains("параметры запуска:"), "\"-XlsFile=" + xls + "\"", "");
+            Assert.Contains("параметры запуска:", log);
         }
 
         [Fact]
