@@ -148,13 +148,13 @@ namespace RSO_GIS
                 }
                 // выбираем первый лист Excel по порядку создания.
                 var myWorksheet = excelPackage.Workbook.Worksheets.First();
-                if (myWorksheet.Dimension.End.Row < 1)
+                if (myWorksheet.Dimension == null || myWorksheet.Dimension.End.Row < 1)
                 {
                     retVal.SetError("Ошибка проверки: в файле отсутствуют строки");
                     return retVal;
                 }
                 Settings sett = Settings.Load();
-                if (!XLSFileName.Contains(sett.OGRN))
+                if (!XLSFileName.Contains(sett.OGRN ?? ""))
                 {
                     retVal.SetError("В имени Excel-файла должен содержаться ОГРН организации ("+sett.OGRN+") для исключения ошибок\r\n");
                     return retVal;
@@ -314,14 +314,14 @@ namespace RSO_GIS
                 {
                     _dict_Dupl.Add(key1, rowNum);
 
-                    string key2 = Val1_1 + " " + Val1_3 + " " + Val1_5;
+                    string key2 = "н " + Val1_1 + " " + Val1_3 + " " + Val1_5;
                     if (_dict_Dupl.ContainsKey(key2))
                         T1 += "Найден дубль (одинаковая дата начала суд.задолженности и адрес) со строкой №" + _dict_Dupl[key2].ToString() + "\r\n";
                     else
                     {
                         _dict_Dupl.Add(key2, rowNum);
 
-                        string key3 = Val1_2 + " " + Val1_3 + " " + Val1_5;
+                        string key3 = "к " + Val1_2 + " " + Val1_3 + " " + Val1_5;
                         if (_dict_Dupl.ContainsKey(key3))
                             T1 += "Найден дубль (одинаковая дата окончания суд.задолженности и адрес) со строкой №" + _dict_Dupl[key3].ToString() + "\r\n";
                         else

@@ -28,7 +28,7 @@ namespace RSO_GIS
 
         public static string ToJSON(object obj, fastJSON.JSONParameters parameters)
         {            
-            string str = fastJSON.JSON.ToNiceJSON(obj, parameters).Replace("\r\n", "").Replace("   ", "").Replace("  ", "").Replace(" : ", ":");
+            string str = fastJSON.JSON.ToJSON(obj, parameters);
             return str;
         }
 

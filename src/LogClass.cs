@@ -22,7 +22,7 @@ namespace RSO_GIS
             }
         }
 
-        private readonly object locker = new object();
+        private static readonly object locker = new object();
         public string strStart;
         public string dirPath;
         

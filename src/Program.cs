@@ -30,7 +30,7 @@ namespace RSO_GIS
             CultureInfo ci = new CultureInfo("ru-RU", false);
             ci.NumberFormat.CurrencySymbol = " руб.";
             Thread.CurrentThread.CurrentCulture = ci;
-            Thread.CurrentThread.CurrentCulture = ci;
+            Thread.CurrentThread.CurrentUICulture = ci;
 
             Environment.SetEnvironmentVariable("EPPlusLicenseContext", "NonCommercial");
             if (Settings.IsoDateTimeConvert.DateTimeStyles != System.Globalization.DateTimeStyles.AdjustToUniversal)
@@ -42,7 +42,7 @@ namespace RSO_GIS
                 {
                     if (a.StartsWith("-XlsFile=", StringComparison.OrdinalIgnoreCase))
                     {
-                        var val = a.Replace("-XlsFile=", "");
+                        var val = a.Substring(9);
                         if (File.Exists(val))
                         {
                             XLSFileName = val;
@@ -63,9 +63,9 @@ namespace RSO_GIS
                 foreach (string a in Environment.GetCommandLineArgs())
                 {
                     if (a.StartsWith("-Thread=", StringComparison.OrdinalIgnoreCase))
-                        thread = int.Parse(a.Replace("-Thread=", ""));
+                        thread = int.Parse(a.Substring(8));
                     if (a.StartsWith("-Limit=", StringComparison.OrdinalIgnoreCase))
-                        limit = int.Parse(a.Replace("-Limit=", ""));
+                        limit = int.Parse(a.Substring(7));
                     if (a.StartsWith("-Log", StringComparison.OrdinalIgnoreCase))
                         logging = true;
                     if (a.StartsWith("-Debug", StringComparison.OrdinalIgnoreCase))
@@ -79,7 +79,7 @@ namespace RSO_GIS
                         debug = true;
                     }
                     if (a.StartsWith("-Sett=", StringComparison.OrdinalIgnoreCase))
-                        settFile = a.Replace("-Sett=", "");
+                        settFile = a.Substring(6);
                     if (a.StartsWith("-NoWorkFile", StringComparison.OrdinalIgnoreCase))
                         enableWriteOrigFiles = false;
                 }

@@ -491,15 +491,18 @@ namespace RSO_GIS
                 logs.AppendToWorkLog("Завершение работы");
 
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                logs.AppendToWorkLog("Ошибка работы:" + ex.Message);
+                ErrorMsg = ex.Message;
+                state = enState.Error;
+            }
             finally
             {
                 if (Program.auto)
                 {
                     logs.AppendToWorkLog("Принудительное прекращение работы в автом.режиме");
-                    Application.DoEvents();
-                    Application.Exit();
+                    this.Invoke(new MethodInvoker(() => { Application.DoEvents(); Application.Exit(); }));
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace RSO_GIS
                 {
                     foreach (var str in str1)
                     {
-                        string[] str2 = str.Split('=');
+                        string[] str2 = str.Split(new char[] { '=' }, 2);
                         if (str2.Length >= 2)
                         {
                             string n1 = str2[0].Trim();

@@ -186,6 +186,7 @@ namespace RSO_GIS.Tests
                 TestUtil.Field(form, "sett", new Settings() { OGRN = "1027700000000" });
                 TestUtil.Field(form, "serverName", "http://127.0.0.1:" + port);
                 TestUtil.Field(form, "op", new GISOpertionClass(sett, form));
+                TestUtil.Field(form, "totalXLSRec", "Записей в файле:  2 : проверено");
                 LogClass.FindLstStr.Add("найден");
                 TestUtil.Call(form, "SendStat");
             }
@@ -197,6 +198,7 @@ namespace RSO_GIS.Tests
             Assert.Equal("1027700000000", (string)stat["OGRN"]);
             Assert.Equal("0", (string)stat["GISRecTotal"]);
             Assert.Equal("1", (string)stat["RecFind"]);
+            Assert.Equal("Записей в файле:  2 : проверено", (string)stat["XLSRec"]);
         }
     }
 }

@@ -35,7 +35,10 @@ namespace RSO_GIS.Tests
         {
             foreach (Process p in new[] { prog, handler })
                 if (p != null && !p.HasExited)
+                {
                     p.Kill();
+                    p.WaitForExit();
+                }
         }
 
         /// <summary>Запуск программы; ждёт, пока until не выполнится по журналу работы, и завершает её</summary>
@@ -88,6 +91,13 @@ namespace RSO_GIS.Tests
 
             string log = Run(Version, null, l => l.Contains("параметры запуска:"), "\"-XlsFile=" + xls + "\"", "");
             Assert.Contains("параметры запуска:", log);
+        }
+
+        [Fact]
+        public void Start_LowerCaseOptions_Taken()
+        {
+            string log = Run(Version, null, l => l.Contains("параметры запуска:"), "-thread=2 -limit=3", "");
+            Assert.Contains(", limit=3, th=2", log);
         }
 
         [Fact]

@@ -39,6 +39,9 @@ namespace RSO_GIS.Tests
             RetVal ret = CheckXLS.CheckXLSFile(xls);
             Assert.False(ret.HasError, ret.Message);
             Assert.StartsWith("Записей в файле: 2", ret.Message);
+
+            Program.settFile = Path.Combine(dir, "none.dat");
+            Assert.False(CheckXLS.CheckXLSFile(xls).HasError);
         }
 
         [Fact]
@@ -64,6 +67,14 @@ namespace RSO_GIS.Tests
             ret = CheckXLS.CheckXLSFile(other);
             Assert.True(ret.HasError);
             Assert.Contains("должен содержаться ОГРН организации (1027700000000)", ret.Message);
+
+            string empty = Path.Combine(dir, "empty_1027700000000.xlsx");
+            using (var p = new OfficeOpenXml.ExcelPackage())
+            {
+                p.Workbook.Worksheets.Add("Лист1");
+                p.SaveAs(new FileInfo(empty));
+            }
+            Assert.Equal("Ошибка проверки: в файле отсутствуют строки", CheckXLS.CheckXLSFile(empty).Message);
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 // Стенд библиотеки fastJSON: только вызываемые программой члены, работу выполняет Newtonsoft.Json.
 using System.Collections.Generic;
-using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -41,17 +40,14 @@ namespace fastJSON
             return ((JValue)t).Value;
         }
 
-        public static string ToNiceJSON(object obj, JSONParameters param)
+        public static string ToJSON(object obj, JSONParameters param)
         {
             var s = new JsonSerializerSettings();
-            s.Formatting = Formatting.Indented;
             s.NullValueHandling = param.SerializeNullValues ? NullValueHandling.Include : NullValueHandling.Ignore;
             s.StringEscapeHandling = param.UseEscapedUnicode ? StringEscapeHandling.EscapeNonAscii : StringEscapeHandling.Default;
             if (param.UseExtensions)
                 s.TypeNameHandling = TypeNameHandling.Objects;
-            StringWriter sw = new StringWriter() { NewLine = "\r\n" };
-            JsonSerializer.Create(s).Serialize(sw, obj);
-            return sw.ToString();
+            return JsonConvert.SerializeObject(obj, s);
         }
 
         public static T ToObject<T>(string json)
