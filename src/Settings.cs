@@ -68,7 +68,7 @@ namespace RSO_GIS
                                     if (v1.StartsWith("SHA:"))
                                     {
                                         string strs = v1.Substring(4);
-                                        byte[] dataShaByte1 = Convert.FromBase64String(strs.PadRight(strs.Length + str2.Length - 2, '='));//иначе ошибка от конвертации
+                                        byte[] dataShaByte1 = Convert.FromBase64String(strs);
                                         string kkz1 = Encoding.UTF8.GetString(dataShaByte1);
                                         v1 = Settings.EncodeDecrypt(kkz1, secretKey);
                                     }
@@ -99,7 +99,7 @@ namespace RSO_GIS
                                     if (v1.StartsWith("SHA:"))
                                     {
                                         string strs = v1.Substring(4);
-                                        byte[] dataShaByte1 = Convert.FromBase64String(strs.PadRight(strs.Length + str2.Length - 2, '='));//иначе ошибка от конвертации
+                                        byte[] dataShaByte1 = Convert.FromBase64String(strs);
                                         string kkz1 = Encoding.UTF8.GetString(dataShaByte1);
                                         v1 = Settings.EncodeDecrypt(kkz1, secretKey);
                                     }
