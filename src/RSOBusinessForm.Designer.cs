@@ -468,7 +468,7 @@ namespace RSO_GIS
             this.btnShedule.Size = new System.Drawing.Size(48, 40);
             this.btnShedule.TabIndex = 26;
             this.btnShedule.UseVisualStyleBackColor = true;
-            this.btnShedule.Click += new System.EventHandler(this.button1_Click);
+            this.btnShedule.Click += new System.EventHandler(this.btnShedule_Click);
             // 
             // RSOBusinessForm
             // 

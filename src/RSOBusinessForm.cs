@@ -771,7 +771,7 @@ namespace RSO_GIS
         }
 
         enState state = enState.Download;
-        private void button1_Click(object sender, EventArgs e)
+        private void btnShedule_Click(object sender, EventArgs e)
         {
             new SheduleForm() { StartPosition=FormStartPosition.CenterParent}.ShowDialog();
         
