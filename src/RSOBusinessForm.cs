@@ -507,7 +507,7 @@ namespace RSO_GIS
             }
         }
 
-        public DolgInfoClass FindRow(string XlsFileName, DateTime dt1Str1, DateTime dt2Str, string addrGUID, string addrKV)
+        public DolgInfoClass FindRow(string XlsFileName, DateTime dt1, DateTime dt2, string addrGUID, string addrKV)
         {
             if (_lst == null)
                 _lst = DolgInfoClass.ReadFromXLS(XlsFileName);
@@ -516,19 +516,19 @@ namespace RSO_GIS
             {
                 if (di.addrGUID_tr == addrGUID && di.addrKV_tr == addrKV)
                 {
-                    if (di.isDt2Empty || di.dt2 > dt2Str)
+                    if (di.isDt2Empty || di.dt2 > dt2)
                         return di;
                 }
             }
             return null;
         }
 
-        public DolgInfoClass FindNonClearRow(string XlsFileName, DateTime dt1Str1, DateTime dt2Str, string addrGUID, string addr, string addrKV)
+        public DolgInfoClass FindNonClearRow(string XlsFileName, DateTime dt1, DateTime dt2, string addrGUID, string addr, string addrKV)
         {
             foreach (DolgInfoClass di in _lst)
             {
                 if (di.addrGUID_tr == addrGUID && di.addrKV_tr == addrKV
-                    && !di.isDt2Empty && di.dt2 < dt2Str)
+                    && !di.isDt2Empty && di.dt2 < dt2)
                 {
                     di.search_msg = "судебная задолженность найдена, но успела закончиться на дату запроса";
                     return di;
