@@ -67,10 +67,10 @@ namespace RSO_GIS
                                 case "passw":
                                     if (v1.StartsWith("SHA:"))
                                     {
-                                        string strs = v1.Substring(4);
-                                        byte[] dataShaByte1 = Convert.FromBase64String(strs);
-                                        string kkz1 = Encoding.UTF8.GetString(dataShaByte1);
-                                        v1 = Settings.EncodeDecrypt(kkz1, secretKey);
+                                        string base64 = v1.Substring(4);
+                                        byte[] bytes = Convert.FromBase64String(base64);
+                                        string encoded = Encoding.UTF8.GetString(bytes);
+                                        v1 = Settings.EncodeDecrypt(encoded, secretKey);
                                     }
                                     r1.passw = v1;
                                     break;
@@ -98,10 +98,10 @@ namespace RSO_GIS
                                 case "PIN":
                                     if (v1.StartsWith("SHA:"))
                                     {
-                                        string strs = v1.Substring(4);
-                                        byte[] dataShaByte1 = Convert.FromBase64String(strs);
-                                        string kkz1 = Encoding.UTF8.GetString(dataShaByte1);
-                                        v1 = Settings.EncodeDecrypt(kkz1, secretKey);
+                                        string base64 = v1.Substring(4);
+                                        byte[] bytes = Convert.FromBase64String(base64);
+                                        string encoded = Encoding.UTF8.GetString(bytes);
+                                        v1 = Settings.EncodeDecrypt(encoded, secretKey);
                                     }
                                     r1.PIN = v1;
                                     break;
@@ -128,9 +128,9 @@ namespace RSO_GIS
             string str = "login=" + login + "\r\n";
             if (!string.IsNullOrEmpty(passw))
             {
-                string k1 = EncodeDecrypt(passw, secretKey);
-                string kkz = Convert.ToBase64String(Encoding.UTF8.GetBytes(k1));
-                str += "passw=SHA:" + kkz + "\r\n";
+                string encoded = EncodeDecrypt(passw, secretKey);
+                string base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(encoded));
+                str += "passw=SHA:" + base64 + "\r\n";
             }
             str += "xls=" + XLSFileName + "\r\n";
             str += "OGRN=" + OGRN + "\r\n";
@@ -141,9 +141,9 @@ namespace RSO_GIS
             str += "ECP=" + ECP + "\r\n";
             if (!string.IsNullOrEmpty(PIN))
             {
-                string k1 = EncodeDecrypt(PIN, secretKey);
-                string kkz = Convert.ToBase64String(Encoding.UTF8.GetBytes(k1));
-                str += "PIN=SHA:" + kkz + "\r\n";
+                string encoded = EncodeDecrypt(PIN, secretKey);
+                string base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(encoded));
+                str += "PIN=SHA:" + base64 + "\r\n";
             }
             str += "OnlyPositive=" + OnlyPositive.ToString() + "\r\n";
             if (!string.IsNullOrEmpty(server))
@@ -164,19 +164,17 @@ namespace RSO_GIS
         public static string EncodeDecrypt(
     string str, ushort secretKey)
         {
-            char[] strArray = str.ToArray();
+            string res="";
 
-            string encodeKey="";
-
-            foreach (char item in strArray)
+            foreach (char item in str)
             {
-                encodeKey += TopSecret(item, secretKey);
+                res += EncodeDecryptChar(item, secretKey);
             }
 
-            return encodeKey;
+            return res;
         }
 
-        public static char TopSecret(
+        public static char EncodeDecryptChar(
             char character, ushort secretKey)
         {
             character = (char)(character ^ secretKey);
