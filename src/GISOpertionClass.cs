@@ -216,7 +216,7 @@ namespace RSO_GIS
             {
                 string files = "";
                 string[] fNames = { di.fName1, di.fName2, di.fName3 };
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < fNames.Length; i++)
                     if (!string.IsNullOrWhiteSpace(fNames[i]))
                         files += Upload(Path.Combine(Path.GetDirectoryName(sett.XLSFileName), fNames[i]), fileOpis[i]);
                 debt = "<drs:debtInfo><drs:person>" + Tag("drs:firstName", di.imja) + Tag("drs:lastName", di.famil) + Tag("drs:middleName", di.otch)
