@@ -161,7 +161,6 @@ namespace RSO_GIS
                 }
                 
                 rows = myWorksheet.Dimension.End.Row; // Get the row count
-                int col = myWorksheet.Dimension.End.Column; // Get the column count
                 for (int i = 2; i <= rows; ++i) // должны пропустить заголовки
                 {
                     bool IsRest = true;
@@ -207,7 +206,7 @@ namespace RSO_GIS
             {
                 try
                 {
-                    DateTime Val1_1_Date = DateTime.Parse(Val1_1);
+                    DateTime.Parse(Val1_1);
                 }
                 catch
                 {
@@ -221,7 +220,7 @@ namespace RSO_GIS
             {
                 try
                 {
-                    DateTime Val1_2_Date = DateTime.Parse(Val1_2);
+                    DateTime.Parse(Val1_2);
                 }
                 catch
                 {

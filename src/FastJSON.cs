@@ -28,8 +28,7 @@ namespace RSO_GIS
 
         public static string ToJSON(object obj, fastJSON.JSONParameters parameters)
         {            
-            string str = fastJSON.JSON.ToJSON(obj, parameters);
-            return str;
+            return fastJSON.JSON.ToJSON(obj, parameters);
         }
 
         public static T ToObject<T>(string str)

@@ -57,8 +57,8 @@ namespace RSO_GIS
             string[] v = ver.Split('.');
             ver = v[0] + "." + v[1];
             lbVers.Text = "Версия: " + ver;
-            if (v[2].ToString() != "0")
-                lbVers.Text += "." + v[2].ToString();
+            if (v[2] != "0")
+                lbVers.Text += "." + v[2];
 
             logs.AppendToWorkLog(lbVers.Text);
 
@@ -398,8 +398,7 @@ namespace RSO_GIS
                 openFileDialog1.RestoreDirectory = true;
                 if (openFileDialog1.ShowDialog() == DialogResult.OK)
                 {
-                    string FileName = openFileDialog1.FileName;
-                    sett.XLSFileName = FileName;
+                    sett.XLSFileName = openFileDialog1.FileName;
                     sett.Save();
                     _lst = null;
                     SetXLS();
@@ -560,8 +559,7 @@ namespace RSO_GIS
         string GetChars(string addr)
         {
             var ret = "";
-            string str = addr;
-            foreach (char x in str)
+            foreach (char x in addr)
             {
                 if (char.IsLetterOrDigit(x))
                     ret += x.ToString();
@@ -571,8 +569,7 @@ namespace RSO_GIS
         string GetDigit(string addrKV)
         {
             var ret = "";
-            string str = addrKV;
-            foreach (char x in str)
+            foreach (char x in addrKV)
             {
                 if (char.IsDigit(x))
                     ret += x.ToString();
