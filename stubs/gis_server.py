@@ -5,7 +5,7 @@ python3 gis_server.py PORT DATA.json STATE.json
 DATA.json: {"orgPPAGUID": "...", "subrequests": [{"subrequestGUID", "requestGUID", "requestNumber",
 "sentDate" (ГГГГ-ММ-ДД или today-N), "fiasHouseGUID", "address", "addressDetails", "responseStatus"}]}
 STATE.json (ведёт сам): {"answers": {subrequestGUID: ответ}, "uploads": {uploadID: файл}}.
-Протокол - ../shared/GIS-EXCHANGE.md. Подпись - как у стенда stubs/Xades.
+Подпись - как у стенда stubs/Xades.
 """
 import base64, datetime, hashlib, json, os, sys, uuid
 import xml.etree.ElementTree as ET
