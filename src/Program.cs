@@ -129,6 +129,6 @@ namespace RSO_GIS
                 logger.AppendToCSLog("Ошибка при инициализации: " + ex.Message, "error.txt");
             }
         }
-        public static bool enableWriteOrigFiles = true; // будем writeall попадающих в обработку файлов)
+        public static bool enableWriteOrigFiles = true; // записывать все попадающие в обработку файлы
     }
 }
